@@ -1,0 +1,9 @@
+using SpeedTracker.Converters;
+
+namespace SpeedTracker.Converters
+{
+    internal class MeterToMeter : ConverterBase
+    {
+        public MeterToMeter() : base("meter", "meter", 1) { }
+    }
+}
