@@ -718,6 +718,7 @@ namespace SpeedTracker
             // 
             // LocationTimeout
             // 
+            LocationTimeout.Enabled = true;
             LocationTimeout.Interval = 4000;
             LocationTimeout.Tick += LocationTimeout_Tick;
             // 

@@ -1,0 +1,8 @@
+namespace SpeedTracker
+{
+	public enum DistanceUnit
+	{
+		Kilometers,
+		Miles
+	}
+}

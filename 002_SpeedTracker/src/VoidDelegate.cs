@@ -1,0 +1,4 @@
+namespace SpeedTracker
+{
+	public delegate void VoidDelegate();
+}
