@@ -13,7 +13,6 @@ namespace SpeedTracker
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		private double _totalDistance = 0;
-		private double _minOdometerTriggerDistance = 0;
 		private Location _lastLocation;
 
 		public double TotalDistance
@@ -27,11 +26,7 @@ namespace SpeedTracker
 			}
 		}
 
-		public double MinOdometerTriggerDistance
-		{
-			get { return _minOdometerTriggerDistance; }
-			set { _minOdometerTriggerDistance = value; }
-		}
+		public double MinOdometerTriggerDistance { get; set; }
 
 		public void RegisterNewLocation( Location location )
 		{

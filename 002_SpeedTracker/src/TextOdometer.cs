@@ -10,20 +10,10 @@ namespace SpeedTracker
 	public class TextOdometer : Label
 	{
 		private double _value = 0;
-		private string _unitText;
-		private ConverterBase _converter;
 
-		public string UnitText
-		{
-			get { return _unitText; }
-			set { _unitText = value; }
-		}
+		public string UnitText { get; set; }
 
-		public ConverterBase Converter
-		{
-			get { return _converter; }
-			set { _converter = value; }
-		}
+		public ConverterBase Converter { get; set; }
 
 		public double Value
 		{
@@ -31,7 +21,7 @@ namespace SpeedTracker
 			set
 			{
 				_value = value;
-				this.Text = String.Format( "{0:0.0} {1}", _converter.Convert( value, typeof(double), null, null ), _unitText );
+				this.Text = String.Format( "{0:0.0} {1}", Converter.Convert( value, typeof(double), null, null ), UnitText );
 			}
 		}
 	}

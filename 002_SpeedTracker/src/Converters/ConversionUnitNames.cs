@@ -5,23 +5,14 @@ namespace SpeedTracker.Converters
 	/// </summary>
 	public class ConversionUnitNames
 	{
-		private string _fromUnit;
-		private string _toUnit;
-
 		public ConversionUnitNames( string fromUnit, string toUnit )
 		{
-			_fromUnit = fromUnit;
-			_toUnit = toUnit;
+			FromUnit = fromUnit;
+			ToUnit = toUnit;
 		}
 
-		public string FromUnit
-		{
-			get { return _fromUnit; }
-		}
+		public string FromUnit { get; private set; }
 
-		public string ToUnit
-		{
-			get { return _toUnit; }
-		}
+		public string ToUnit { get; private set; }
 	}
 }

@@ -8,40 +8,27 @@ namespace SpeedTracker.Converters
 	/// </summary>
 	public class ConverterBase
 	{
-		private string _fromUnit;
-		private string _toUnit;
-		private double _factor;
-
 		public ConverterBase( string fromUnit, string toUnit, double factor )
 		{
-			_fromUnit = fromUnit;
-			_toUnit = toUnit;
-			_factor = factor;
+			FromUnit = fromUnit;
+			ToUnit = toUnit;
+			Factor = factor;
 		}
 
-		public string FromUnit
-		{
-			get { return _fromUnit; }
-		}
+		public string FromUnit { get; private set; }
 
-		public string ToUnit
-		{
-			get { return _toUnit; }
-		}
+		public string ToUnit { get; private set; }
 
-		public double Factor
-		{
-			get { return _factor; }
-		}
+		public double Factor { get; private set; }
 
 		public virtual object Convert( object value, Type targetType, object parameter, CultureInfo culture )
 		{
-			return System.Convert.ToDouble( value ) * _factor;
+			return System.Convert.ToDouble( value ) * Factor;
 		}
 
 		public virtual object ConvertBack( object value, Type targetType, object parameter, CultureInfo culture )
 		{
-			return System.Convert.ToDouble( value ) / _factor;
+			return System.Convert.ToDouble( value ) / Factor;
 		}
 	}
 }
