@@ -32,13 +32,13 @@ namespace SpeedTracker.Tests
 		}
 
 		/// <summary>
-		/// Writes a drive heading north, 0.001 degree (111 m) a fix, then one line without a fix.
+		/// Writes a drive heading north, 0.001 degree (111 m) a fix, between lines without a fix.
 		/// </summary>
 		private static void SetDrive( double knots, int fixes )
 		{
 			string path = Path.GetTempFileName();
-			File.WriteAllLines( path, Enumerable.Range( 0, fixes )
-				.Select( i => string.Format( System.Globalization.CultureInfo.InvariantCulture, "{0} -122.33 {1} 90 50", 47.6 + i * 0.001, knots ) )
+			File.WriteAllLines( path, new[] { "nofix" }.Concat( Enumerable.Range( 0, fixes )
+				.Select( i => string.Format( System.Globalization.CultureInfo.InvariantCulture, "{0} -122.33 {1} 90 50", 47.6 + i * 0.001, knots ) ) )
 				.Concat( new[] { "nofix" } ) );
 			Environment.SetEnvironmentVariable( "GPS_FIXES", path );
 		}
