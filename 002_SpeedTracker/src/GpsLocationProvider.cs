@@ -73,9 +73,6 @@ namespace SpeedTracker
 
 		public void Start()
 		{
-			if ( _thread != null )
-				return;
-
 			_device = GPSOpenDevice( IntPtr.Zero, IntPtr.Zero, null, 0 );
 			_stopEvent.Reset();
 			_thread = new Thread( new ThreadStart( PollPositions ) );
