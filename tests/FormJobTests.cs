@@ -84,6 +84,14 @@ namespace SpeedTracker.Tests
 			PumpUntil( () => Find<TextOdometer>( "OdometerReadout" ).Text == "0.2 kilometers" );
 			Assert.Equal( 37, Find<SpeedGauge>( "speedGauge" ).Value );
 			Assert.Equal( 37, Find<LedReadout>( "_ledReadout" ).Value );
+			// The needle shows both its parts, the light one over the dark one
+			SpeedGauge gauge = Find<SpeedGauge>( "speedGauge" );
+			using ( System.Drawing.Bitmap shot = new System.Drawing.Bitmap( gauge.Width, gauge.Height ) )
+			{
+				gauge.DrawToBitmap( shot, new System.Drawing.Rectangle( 0, 0, gauge.Width, gauge.Height ) );
+				foreach ( int needle in new[] { System.Drawing.Color.FromArgb( 128, 128, 255 ).ToArgb(), System.Drawing.Color.FromArgb( 224, 224, 255 ).ToArgb() } )
+					Assert.Contains( needle, Enumerable.Range( 0, gauge.Width * gauge.Height ).Select( p => shot.GetPixel( p % gauge.Width, p / gauge.Width ).ToArgb() ) );
+			}
 			Assert.Equal( "", Find<Label>( "txtNoFix" ).Text );
 
 			// About ten seconds after the fixes stop, the gauge falls back to waiting

@@ -151,7 +151,7 @@ namespace SpeedTracker
 			}
 		}
 
-		private System.Text.RegularExpressions.Regex versionRegex = new System.Text.RegularExpressions.Regex("Version=(?<ver>\\d\\.\\d\\.\\d\\.\\d)" );
+		private System.Text.RegularExpressions.Regex versionRegex = new System.Text.RegularExpressions.Regex("Version=(?<ver>\\d+\\.\\d+\\.\\d+\\.\\d+)" );
 		private DistanceUnit _distanceUnit = DistanceUnit.Kilometers;
 		private VoidDelegate _updateReadout = null;
 

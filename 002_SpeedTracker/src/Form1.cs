@@ -499,6 +499,7 @@ namespace SpeedTracker
         void IDisposable.Dispose()
         {
             _isShuttingDown = true;
+            base.Dispose();
         }
 
         private void miAbout_Click(object sender, EventArgs e)

@@ -79,6 +79,7 @@ namespace SpeedTracker
             {
                 if ( components != null )
                     components.Dispose();
+                DestroyBackBuffer();
             }
             base.Dispose( disposing );
         }
@@ -136,12 +137,12 @@ namespace SpeedTracker
 
 			// The tip sits at 0.90 of the radius on the needle angle, and the two base corners sit
 			// at 0.70 of the radius, one on each side.
-			this._readoutIndicator[0].PointList[0].X = width  + (int)(Math.Cos( markerPos ) * (float)radius*0.90f);
-			this._readoutIndicator[0].PointList[0].Y = height + (int)(Math.Sin( markerPos ) * (float)radius*0.90f);
-			this._readoutIndicator[0].PointList[1].X = width  + (int)(Math.Cos( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[0].PointList[1].Y = height + (int)(Math.Sin( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[0].PointList[2].X = width  + (int)(Math.Cos( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[0].PointList[2].Y = height + (int)(Math.Sin( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
+			this._readoutIndicator[1].PointList[0].X = width  + (int)(Math.Cos( markerPos ) * (float)radius*0.90f);
+			this._readoutIndicator[1].PointList[0].Y = height + (int)(Math.Sin( markerPos ) * (float)radius*0.90f);
+			this._readoutIndicator[1].PointList[1].X = width  + (int)(Math.Cos( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
+			this._readoutIndicator[1].PointList[1].Y = height + (int)(Math.Sin( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
+			this._readoutIndicator[1].PointList[2].X = width  + (int)(Math.Cos( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
+			this._readoutIndicator[1].PointList[2].Y = height + (int)(Math.Sin( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
 		}
 
         /// <summary>
@@ -351,7 +352,7 @@ namespace SpeedTracker
                         brush = new SolidBrush( _markerList[i][j].FillColor );
                     }
 
-                    offG.FillPolygon( new SolidBrush( _markerList[i][j].FillColor ),
+                    offG.FillPolygon( brush,
                                     _markerList[i][j].PointList );
                 }
             }
@@ -370,6 +371,7 @@ namespace SpeedTracker
             }
 
             brush.Dispose();
+            offG.Dispose();
 
             g.DrawImage( _offBitmap, 0, 0 );
         }
@@ -414,7 +416,11 @@ namespace SpeedTracker
 		public Color HighSpeedMarkerColor
         {
 			get { return _highSpeedMarkerColor; }
-			set { _highSpeedMarkerColor = value; }
+			set
+			{
+				_highSpeedMarkerColor = value;
+				SetAsModified();
+			}
         }
 
         

@@ -9,6 +9,6 @@ namespace SpeedTracker.Converters
 
     internal class MeterToNauticalMile : ConverterBase
     {
-        public MeterToNauticalMile() : base("meter", "nautical mile", 0.000539) { }
+        public MeterToNauticalMile() : base("meter", "nautical mile", 0.000539957) { }
     }
 }
