@@ -1,5 +1,3 @@
-using SpeedTracker.Converters;
-
 namespace SpeedTracker.Converters
 {
 	class MeterToKilometer : ConverterBase

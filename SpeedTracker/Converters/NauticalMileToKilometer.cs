@@ -1,5 +1,3 @@
-using SpeedTracker.Converters;
-
 namespace SpeedTracker.Converters
 {
     internal class NauticalMileToKilometer : ConverterBase
