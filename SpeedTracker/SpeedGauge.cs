@@ -119,30 +119,30 @@ namespace SpeedTracker
 					Color.FromArgb( 224, 224, 255 );
 			}
 
-			float radius = (float)Math.Min( Width, Height ) / 2.0f;
-			int   width  = Width / 2;
-			int   height = Height / 2;
+			float radius = Math.Min( Width, Height ) / 2.0f;
+			int   centerX = Width / 2;
+			int   centerY = Height / 2;
 
 			int markerCount = (int)Math.Floor( MaximumReading + 1 );
-			float markerSep   = (float)(3*Math.PI/2)/(float)markerCount;
+			float markerSep   = (float)(3*Math.PI/2)/markerCount;
 			float halfMarker  = markerSep*2;
-			float markerPos   = (float)(3*Math.PI/4.0) + (float)this.Value*markerSep;
+			float markerPos   = (float)(3*Math.PI/4.0) + this.Value*markerSep;
 
-			this._readoutIndicator[0].PointList[0].X = width  + (int)(Math.Cos( markerPos ) * (float)radius*0.85f);
-			this._readoutIndicator[0].PointList[0].Y = height + (int)(Math.Sin( markerPos ) * (float)radius*0.85f);
-			this._readoutIndicator[0].PointList[1].X = width  + (int)(Math.Cos( markerPos + halfMarker ) * (float)radius*0.75f);
-			this._readoutIndicator[0].PointList[1].Y = height + (int)(Math.Sin( markerPos + halfMarker ) * (float)radius*0.75f);
-			this._readoutIndicator[0].PointList[2].X = width  + (int)(Math.Cos( markerPos - halfMarker ) * (float)radius*0.75f);
-			this._readoutIndicator[0].PointList[2].Y = height + (int)(Math.Sin( markerPos - halfMarker ) * (float)radius*0.75f);
+			this._readoutIndicator[0].PointList[0].X = centerX + (int)(Math.Cos( markerPos ) * radius*0.85f);
+			this._readoutIndicator[0].PointList[0].Y = centerY + (int)(Math.Sin( markerPos ) * radius*0.85f);
+			this._readoutIndicator[0].PointList[1].X = centerX + (int)(Math.Cos( markerPos + halfMarker ) * radius*0.75f);
+			this._readoutIndicator[0].PointList[1].Y = centerY + (int)(Math.Sin( markerPos + halfMarker ) * radius*0.75f);
+			this._readoutIndicator[0].PointList[2].X = centerX + (int)(Math.Cos( markerPos - halfMarker ) * radius*0.75f);
+			this._readoutIndicator[0].PointList[2].Y = centerY + (int)(Math.Sin( markerPos - halfMarker ) * radius*0.75f);
 
 			// The tip sits at 0.90 of the radius on the needle angle, and the two base corners sit
 			// at 0.70 of the radius, one on each side.
-			this._readoutIndicator[1].PointList[0].X = width  + (int)(Math.Cos( markerPos ) * (float)radius*0.90f);
-			this._readoutIndicator[1].PointList[0].Y = height + (int)(Math.Sin( markerPos ) * (float)radius*0.90f);
-			this._readoutIndicator[1].PointList[1].X = width  + (int)(Math.Cos( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[1].PointList[1].Y = height + (int)(Math.Sin( markerPos + halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[1].PointList[2].X = width  + (int)(Math.Cos( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
-			this._readoutIndicator[1].PointList[2].Y = height + (int)(Math.Sin( markerPos - halfMarker*1.1 ) * (float)radius*0.70f);
+			this._readoutIndicator[1].PointList[0].X = centerX + (int)(Math.Cos( markerPos ) * radius*0.90f);
+			this._readoutIndicator[1].PointList[0].Y = centerY + (int)(Math.Sin( markerPos ) * radius*0.90f);
+			this._readoutIndicator[1].PointList[1].X = centerX + (int)(Math.Cos( markerPos + halfMarker*1.1 ) * radius*0.70f);
+			this._readoutIndicator[1].PointList[1].Y = centerY + (int)(Math.Sin( markerPos + halfMarker*1.1 ) * radius*0.70f);
+			this._readoutIndicator[1].PointList[2].X = centerX + (int)(Math.Cos( markerPos - halfMarker*1.1 ) * radius*0.70f);
+			this._readoutIndicator[1].PointList[2].Y = centerY + (int)(Math.Sin( markerPos - halfMarker*1.1 ) * radius*0.70f);
 		}
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace SpeedTracker
 		/// </summary>
         private void ResetGauge( int width, int height )
         {
-            float radius = (float)Math.Min( width, height ) / 2.0f;
+            float radius = Math.Min( width, height ) / 2.0f;
             int   centerX = width / 2;
             int   centerY = height / 2;
 
@@ -182,7 +182,7 @@ namespace SpeedTracker
                 _markerList = new Shape[markerCount][];
             }
 
-            float markerSep = (float)((3*Math.PI)/2)/(float)markerCount;
+            float markerSep = (float)((3*Math.PI)/2)/markerCount;
             float pos = (float)(3*Math.PI/4.0);
             
             // This runs (int)_maximumReading + 1 times, which equals markerCount for a
@@ -192,10 +192,10 @@ namespace SpeedTracker
                 _markerList[i] = new Shape[1];
                 _markerList[i][0] = new Shape();
 
-				int stX, stY,
-					liX, liY,
-					viX, viY,
-					eiX, eiY;
+				int outerStartX, outerStartY,
+					innerStartX, innerStartY,
+					innerEndX, innerEndY,
+					outerEndX, outerEndY;
 
 				Color clr;
 
@@ -203,27 +203,27 @@ namespace SpeedTracker
                 // Major ticks reach in to 0.8 of the radius, minor ones to 0.9.
                 if ( (i%MajorMarkInterval)==0 )
                 {
-                    stX = centerX + (int)(Math.Cos( pos ) * radius);
-                    stY = centerY + (int)(Math.Sin( pos ) * radius);
-                    liX = centerX + (int)(Math.Cos( pos ) * radius*0.8f);
-                    liY = centerY + (int)(Math.Sin( pos ) * radius*0.8f);
-                    viX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius*0.8f);
-                    viY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius*0.8f);
-                    eiX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius);
-                    eiY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius);
+                    outerStartX = centerX + (int)(Math.Cos( pos ) * radius);
+                    outerStartY = centerY + (int)(Math.Sin( pos ) * radius);
+                    innerStartX = centerX + (int)(Math.Cos( pos ) * radius*0.8f);
+                    innerStartY = centerY + (int)(Math.Sin( pos ) * radius*0.8f);
+                    innerEndX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius*0.8f);
+                    innerEndY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius*0.8f);
+                    outerEndX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius);
+                    outerEndY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius);
 
                     clr = MajorMarkerColor;
                 }
                 else
                 {
-                    stX = centerX + (int)(Math.Cos( pos ) * radius);
-                    stY = centerY + (int)(Math.Sin( pos ) * radius);
-                    liX = centerX + (int)(Math.Cos( pos ) * radius*0.9f);
-                    liY = centerY + (int)(Math.Sin( pos ) * radius*0.9f);
-                    viX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius*0.9f);
-                    viY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius*0.9f);
-                    eiX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius);
-                    eiY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius);
+                    outerStartX = centerX + (int)(Math.Cos( pos ) * radius);
+                    outerStartY = centerY + (int)(Math.Sin( pos ) * radius);
+                    innerStartX = centerX + (int)(Math.Cos( pos ) * radius*0.9f);
+                    innerStartY = centerY + (int)(Math.Sin( pos ) * radius*0.9f);
+                    innerEndX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius*0.9f);
+                    innerEndY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius*0.9f);
+                    outerEndX = centerX + (int)(Math.Cos( pos + radPerDivision ) * radius);
+                    outerEndY = centerY + (int)(Math.Sin( pos + radPerDivision ) * radius);
 
                     clr = MinorMarkerColor;
                 }
@@ -240,11 +240,11 @@ namespace SpeedTracker
 
                 // Repeating the first point closes the quadrilateral outline.
                 _markerList[i][0].PointList = new Point[] {
-                                                    new Point( stX, stY ),
-                                                    new Point( liX, liY ),
-                                                    new Point( viX, viY ),
-                                                    new Point( eiX, eiY ),
-                                                    new Point( stX, stY )};
+                                                    new Point( outerStartX, outerStartY ),
+                                                    new Point( innerStartX, innerStartY ),
+                                                    new Point( innerEndX, innerEndY ),
+                                                    new Point( outerEndX, outerEndY ),
+                                                    new Point( outerStartX, outerStartY )};
                 // This is the same step ResetReadout uses, so the needle lines up with tick Value.
                 pos += markerSep;
             }
@@ -273,12 +273,12 @@ namespace SpeedTracker
             double cx = (double)(width)/2;
             double cy = (double)(height)/2;
 
-            double radPerDivision = (3*Math.PI/2)/(double)MaximumReading;
+            double radPerDivision = (3*Math.PI/2)/MaximumReading;
             
             double hDir = (Math.PI/4)*3;
             int majCount = 0;
             int i = 0;
-            for ( double d = 0; d <= (double)MaximumReading; d++ )
+            for ( double d = 0; d <= MaximumReading; d++ )
             {
                 if ( majCount == 0 )
                 {
@@ -334,7 +334,6 @@ namespace SpeedTracker
             }
 
             Graphics offG = Graphics.FromImage( _offBitmap );
-            Graphics g = pe.Graphics;
 
             // The background is cleared here because OnPaintBackground no longer erases it.
             offG.Clear( BackColor );
@@ -373,7 +372,7 @@ namespace SpeedTracker
             brush.Dispose();
             offG.Dispose();
 
-            g.DrawImage( _offBitmap, 0, 0 );
+            pe.Graphics.DrawImage( _offBitmap, 0, 0 );
         }
 		#endregion
 
