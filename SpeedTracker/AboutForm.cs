@@ -147,7 +147,7 @@ namespace SpeedTracker
 			get
 			{
 				return SpeedTracker.Converters.ConverterCatalog.GetConverter( "kilometer", 
-					(int)this._distanceUnit == (int)DistanceUnit.Kilometers ? "kilometer" : "mile" );
+					this._distanceUnit == DistanceUnit.Kilometers ? "kilometer" : "mile" );
 			}
 		}
 
@@ -189,7 +189,7 @@ namespace SpeedTracker
 
 		private void UpdateReadout()
 		{
-			string dString = this._distanceUnit == DistanceUnit.Miles ? "miles" : "kilometers";
+			string unitText = this._distanceUnit == DistanceUnit.Miles ? "miles" : "kilometers";
 
 			if ( this.InvokeRequired )
 				this.Invoke( _updateReadout );
@@ -200,7 +200,7 @@ namespace SpeedTracker
 					this.txtUsage.Text = 
 						String.Format( "{0:0.0} {1}", 
 						CurrentConverter.Convert( this._totalUsageOdometer.TotalDistance, typeof(double),null,null), 
-						(string)dString );
+						unitText );
 				}
 			}
 		}
@@ -209,9 +209,7 @@ namespace SpeedTracker
 
 		private void SetVersionText()
 		{
-			String tn = this.GetType().Assembly.FullName;
-
-			System.Text.RegularExpressions.Match m = versionRegex.Match( tn );
+			System.Text.RegularExpressions.Match m = versionRegex.Match( this.GetType().Assembly.FullName );
 			
 			if ( m.Success )
 			{

@@ -416,8 +416,7 @@ namespace SpeedTracker
                                 smoothedSpeed = (float)Utility.CalcSpeed(oldestLocation, e.NewLocation, _settings.PreferredDistanceUnit);
                                 _totalDistance += Utility.CalcDistance(oldestLocation, e.NewLocation, DistanceUnit.Kilometers);
                             }
-                            object result = SpeedConversion.Convert(Convert.ToDouble(e.NewLocation.Speed), typeof(Double), null, null);
-                            float speed = Convert.ToSingle((double)result);
+                            float speed = Convert.ToSingle(SpeedConversion.Convert(Convert.ToDouble(e.NewLocation.Speed), typeof(Double), null, null));
                             float speedToUse = e.NewLocation.IsLocationValid ? speed : smoothedSpeed;
                             // -----------------SPEED TEST ----
                             speedGauge.Value = (int)speedToUse;
@@ -542,10 +541,10 @@ namespace SpeedTracker
         private SpeedGauge speedGauge;
         private Timer KeepAwakeTimer;
         private MenuItem miExit;
-        private MenuItem menuItem1;
+        private MenuItem miOptions;
         private MenuItem miMiles;
         private MenuItem miKilometers;
-        private MenuItem menuItem2;
+        private MenuItem miFile;
         private MenuItem miKeepAwake;
         private MenuItem menuItem3;
         private MenuItem miNightColors;
@@ -571,10 +570,10 @@ namespace SpeedTracker
         private void InitializeComponent()
         {
             mainMenu1 = new MainMenu();
-            menuItem2 = new MenuItem();
+            miFile = new MenuItem();
             miExit = new MenuItem();
             miAbout = new MenuItem();
-            menuItem1 = new MenuItem();
+            miOptions = new MenuItem();
             miMiles = new MenuItem();
             miKilometers = new MenuItem();
             menuItem3 = new MenuItem();
@@ -594,14 +593,14 @@ namespace SpeedTracker
             // 
             // mainMenu1
             // 
-            mainMenu1.MenuItems.Add(menuItem2);
-            mainMenu1.MenuItems.Add(menuItem1);
+            mainMenu1.MenuItems.Add(miFile);
+            mainMenu1.MenuItems.Add(miOptions);
             // 
-            // menuItem2
+            // miFile
             // 
-            menuItem2.MenuItems.Add(miAbout);
-            menuItem2.MenuItems.Add(miExit);
-            menuItem2.Text = "&File";
+            miFile.MenuItems.Add(miAbout);
+            miFile.MenuItems.Add(miExit);
+            miFile.Text = "&File";
             // 
             // miExit
             // 
@@ -613,19 +612,19 @@ namespace SpeedTracker
             miAbout.Text = "&About";
             miAbout.Click += miAbout_Click;
             // 
-            // menuItem1
+            // miOptions
             // 
-            menuItem1.MenuItems.Add(miMiles);
-            menuItem1.MenuItems.Add(miKilometers);
-            menuItem1.MenuItems.Add(menuItem3);
-            menuItem1.MenuItems.Add(miNightColors);
-            menuItem1.MenuItems.Add(miDayColors);
-            menuItem1.MenuItems.Add(menuItem5);
-            menuItem1.MenuItems.Add(miKeepAwake);
-            menuItem1.MenuItems.Add(miShowLocation);
-            menuItem1.MenuItems.Add(menuItem4);
-            menuItem1.MenuItems.Add(miResetOdometer);
-            menuItem1.Text = "&Options";
+            miOptions.MenuItems.Add(miMiles);
+            miOptions.MenuItems.Add(miKilometers);
+            miOptions.MenuItems.Add(menuItem3);
+            miOptions.MenuItems.Add(miNightColors);
+            miOptions.MenuItems.Add(miDayColors);
+            miOptions.MenuItems.Add(menuItem5);
+            miOptions.MenuItems.Add(miKeepAwake);
+            miOptions.MenuItems.Add(miShowLocation);
+            miOptions.MenuItems.Add(menuItem4);
+            miOptions.MenuItems.Add(miResetOdometer);
+            miOptions.Text = "&Options";
             // 
             // miMiles
             // 
